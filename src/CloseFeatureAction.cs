@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Does nothing except mark itself finished.
+/// </summary>
+[Node(NodeAttribute.NodeType.Action, "02-特写操作/关闭当前特写")]
+public class CloseFeatureAction : NodeCompleteAction
+{
+    [Zenject.Inject] GameSceneManager _gsm;
+    public override void OnComplete()
+    {
+        FinishActing = true;
+    }
+}
