@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Does nothing except mark itself finished.
+/// Closes the feature shown under the game scene's FeatureRoot, then marks itself finished.
 /// </summary>
 [Node(NodeAttribute.NodeType.Action, "02-特写操作/关闭当前特写")]
 public class CloseFeatureAction : NodeCompleteAction
@@ -10,6 +10,7 @@ public class CloseFeatureAction : NodeCompleteAction
     [Zenject.Inject] GameSceneManager _gsm;
     public override void OnComplete()
     {
+        _gsm.CloseFeature();
         FinishActing = true;
     }
 }

@@ -173,6 +173,16 @@ public class GameSceneManager : MonoBehaviour
     }
     
 
+    public void ShowFeature(GameObject feature)
+    {
+        container.Inject(container.InstantiatePrefab(feature, FeatureRoot.transform));
+    }
+
+    public void CloseFeature()
+    {
+        FeatureRoot.Children().Destroy();
+    }
+
     void ClearRoots()
     {
         SceneRoot.Children().Destroy();

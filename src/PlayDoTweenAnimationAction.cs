@@ -44,8 +44,8 @@ public class PlayDoTweenAnimationAction : NodeCompleteAction
                     break;
                 case Type.Reset:
                     anim.DORewind();
-                    // Reset and Kill return after the first animation, so FinishActing is never
-                    // set on these paths.
+                    // Reset and Kill return after the first animation, finishing at once.
+                    FinishActing = true;
                     return;
                 case Type.Restart:
                     anim.DORestart();
@@ -55,6 +55,7 @@ public class PlayDoTweenAnimationAction : NodeCompleteAction
                     break;
                 case Type.Kill:
                     anim.DOKill();
+                    FinishActing = true;
                     return;
             }
         }

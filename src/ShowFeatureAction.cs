@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Only marks itself finished; feature is not used here.
+/// Shows feature under the game scene's FeatureRoot, then marks itself finished.
 /// </summary>
 [Node(NodeAttribute.NodeType.Action, "02-特写操作/打开特写")]
 public class ShowFeatureAction : NodeCompleteAction
@@ -11,6 +11,7 @@ public class ShowFeatureAction : NodeCompleteAction
     public GameObject feature;
     public override void OnComplete()
     {
+        _gsm.ShowFeature(feature);
         FinishActing = true;
     }
 }

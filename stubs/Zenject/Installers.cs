@@ -1,0 +1,42 @@
+// Stand-in for Zenject's installers (IInstaller, InstallerBase, ScriptableObjectInstaller<T>, MonoInstaller), written for this build.
+using UnityEngine;
+
+namespace Zenject
+{
+    /// <summary>What a context runs: any of the three installer kinds below.</summary>
+    public interface IInstaller
+    {
+        DiContainer Container { get; }
+
+        void InstallBindings();
+    }
+
+    /// <summary>A plain-object installer.</summary>
+    public abstract class InstallerBase : IInstaller
+    {
+        public DiContainer Container { get; internal set; }
+
+        public abstract void InstallBindings();
+    }
+
+    /// <summary>An asset installer; the host creates it with ScriptableObject.CreateInstance.</summary>
+    public abstract class ScriptableObjectInstaller : ScriptableObject, IInstaller
+    {
+        public DiContainer Container { get; internal set; }
+
+        public abstract void InstallBindings();
+    }
+
+    public abstract class ScriptableObjectInstaller<TDerived> : ScriptableObjectInstaller
+        where TDerived : ScriptableObjectInstaller<TDerived>
+    {
+    }
+
+    /// <summary>An installer component on a scene object; SceneContext.Run finds and runs it.</summary>
+    public abstract class MonoInstaller : MonoBehaviour, IInstaller
+    {
+        public DiContainer Container { get; internal set; }
+
+        public abstract void InstallBindings();
+    }
+}
