@@ -20,7 +20,6 @@ public class MultiLanguageDataMgr : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        if (txtLanguage == null) return;
         foreach (var row in JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(txtLanguage.text))
         {
             if (row.TryGetValue("Key", out var key) && key != null)
@@ -35,9 +34,7 @@ public class MultiLanguageDataMgr : MonoBehaviour
     /// </summary>
     public string GetString(string key)
     {
-        var language = ReferenceHandler.GameLanguageManager != null
-            ? ReferenceHandler.GameLanguageManager.CurrentLanguage
-            : GameLanguageManager.SupportedLanguage.Chinese;
+        var language = ReferenceHandler.GameLanguageManager.CurrentLanguage;
         if (key != null && _rows.TryGetValue(key, out var row)
             && row.TryGetValue(language.ToString(), out var text) && !string.IsNullOrEmpty(text))
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json;
 using UniRx;
@@ -112,7 +111,6 @@ public class SaveHandler : IInitializable
 
     public T GetValue<T>(SQLIdHolder id, T defaultValue)
     {
-        if (id == null) throw new ArgumentNullException(nameof(id));
         var table = TableOf(id);
         if (!_pending.TryGetValue((table, id.ID), out var json))
         {
@@ -127,29 +125,20 @@ public class SaveHandler : IInitializable
             return defaultValue;
         }
 
-        try
+        // A class without a parameterless constructor (PlayerManager.GameData) is filled in
+        // place: the default passed in is the object to load into.
+        var type = typeof(T);
+        if (defaultValue != null && type.IsClass && !type.IsArray && type != typeof(string)
+            && type.GetConstructor(Type.EmptyTypes) == null)
         {
-            // A class without a parameterless constructor (PlayerManager.GameData) is filled in
-            // place: the default passed in is the object to load into.
-            var type = typeof(T);
-            if (defaultValue != null && type.IsClass && !type.IsArray && type != typeof(string)
-                && type.GetConstructor(Type.EmptyTypes) == null)
-            {
-                JsonConvert.PopulateObject(json, defaultValue, PopulateSettings);
-                return defaultValue;
-            }
-            return JsonConvert.DeserializeObject<T>(json);
-        }
-        catch (JsonException e)
-        {
-            Debug.LogWarning("Bad saved value for " + id.ID + ": " + e.Message);
+            JsonConvert.PopulateObject(json, defaultValue, PopulateSettings);
             return defaultValue;
         }
+        return JsonConvert.DeserializeObject<T>(json);
     }
 
     public void SetValue<T>(SQLIdHolder id, T value, bool applyNow = false)
     {
-        if (id == null) throw new ArgumentNullException(nameof(id));
         var key = (TableOf(id), id.ID);
         // Serialised now, so later changes to the object are not saved until set again.
         var json = JsonConvert.SerializeObject(value);
@@ -206,9 +195,7 @@ public class SaveHandler : IInitializable
         {
             while (reader.Read()) tables.Add(reader.GetString(0));
         }
-        // Only names of the TempData<int> form are used in SQL.
-        var tempName = new Regex("^" + TempTablePrefix + "-?[0-9]+$");
-        foreach (var table in tables.Where(n => tempName.IsMatch(n)))
+        foreach (var table in tables)
         {
             ClearTable(table);
         }

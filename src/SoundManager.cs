@@ -115,6 +115,7 @@ public class SoundManager : MonoBehaviour {
 
     // 背景音乐播放
     public async void PlayBackgroundMusic(AudioClip ac, float fadeTime = 0.0f) {
+        var volume = BackgroundMusicVolume;
         // 先淡出到0
         BackgroundMusic.DOFade(0, fadeTime);
         // The wait mirrors the fade; 0.5 seconds becomes 500 ms, and a zero fade waits 0 ms, so
@@ -124,7 +125,7 @@ public class SoundManager : MonoBehaviour {
         BackgroundMusic.clip = ac;
         BackgroundMusic.Play();
         // 淡入回原本的音量
-        BackgroundMusic.DOFade(BackgroundMusicVolume, fadeTime);
+        BackgroundMusic.DOFade(volume, fadeTime);
         await Task.Delay(Mathf.CeilToInt(fadeTime * 1000));
     }
 

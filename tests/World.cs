@@ -33,6 +33,19 @@ public static class World
         return GameHost.Find<GameSceneManager>();
     }
 
+    /// <summary>
+    /// A level built as a prefab, then instantiated and injected under SceneRoot as
+    /// GameSceneManager does with a level's prefab.
+    /// </summary>
+    public static GameObject Level(Action<GameObject> build)
+    {
+        var prefab = EngineLoop.MakePrefab(new GameObject("Level"));
+        build(prefab);
+        var level = GameHost.SceneContainer.InstantiatePrefab(prefab, GameObject.Find("SceneRoot").transform);
+        GameHost.SceneContainer.Inject(level);
+        return level;
+    }
+
     public static T Resolve<T>() => GameHost.SceneContainer.Resolve<T>();
 
     public static T Find<T>() where T : Component => GameHost.Find<T>();

@@ -1,4 +1,4 @@
-// Analytics service stand-in (TalkingData-like event reporting), written for this build: each
+// Analytics service stand-in (game event reporting), written for this build: each
 // event is logged with Debug.Log and kept in Events.
 using System.Collections.Generic;
 using UnityEngine;
