@@ -140,24 +140,3 @@ public sealed class ES2_int : ES2Type
     public override void Write(object data, ES2Writer writer) => writer.writer.Write((int)data);
     public override object Read(ES2Reader reader) => reader.reader.ReadInt32();
 }
-
-public sealed class ES2_bool : ES2Type
-{
-    public ES2_bool() : base(typeof(bool)) { }
-    public override void Write(object data, ES2Writer writer) => writer.writer.Write((bool)data);
-    public override object Read(ES2Reader reader) => reader.reader.ReadBoolean();
-}
-
-public sealed class ES2_byte : ES2Type
-{
-    public ES2_byte() : base(typeof(byte)) { }
-    public override void Write(object data, ES2Writer writer) => writer.writer.Write((byte)data);
-    public override object Read(ES2Reader reader) => reader.reader.ReadByte();
-}
-
-public sealed class ES2_string : ES2Type
-{
-    public ES2_string() : base(typeof(string)) { }
-    public override void Write(object data, ES2Writer writer) => writer.writer.Write((string)data ?? "");
-    public override object Read(ES2Reader reader) => reader.reader.ReadString();
-}
