@@ -28,11 +28,15 @@ public class BagManager : MonoBehaviour
             {
                 // The message is "DeleteItem" followed by a number, e.g. "DeleteItem3" gives 3.
                 var index = int.Parse(a.Substring(10));
-                // Skips already hidden slots forward until an active one is found; with no active
-                // slot from there on, GetChild goes out of range.
-                while (!transform.Find("Grids").GetChild(index).gameObject.activeSelf)
+                var grids = transform.Find("Grids");
+                // Later active slots move their sprites one slot to the left and the last active
+                // slot is hidden, so slot i keeps showing TempItems[i].
+                while (index + 1 < grids.childCount && grids.GetChild(index + 1).gameObject.activeSelf)
+                {
+                    grids.GetChild(index).GetComponent<Image>().sprite = grids.GetChild(index + 1).GetComponent<Image>().sprite;
                     index += 1;
-                transform.Find("Grids").GetChild(index).gameObject.SetActive(false);
+                }
+                grids.GetChild(index).gameObject.SetActive(false);
             }
         }).AddTo(this);
     }

@@ -37,14 +37,7 @@ public class J13_InventoryTests
 
     static Transform Grid(int i) => ui.Find("Bag/Grids/Grid" + i);
 
-    // A bag slot made draggable, as the game's are.
-    static ItemOnDragAction Drag(int i)
-    {
-        Grid(i).gameObject.AddComponent<Collider2D>();
-        var drag = Grid(i).gameObject.AddComponent<ItemOnDragAction>();
-        SceneContainer.Inject(drag);
-        return drag;
-    }
+    static ItemOnDragAction Drag(int i) => Grid(i).GetComponent<ItemOnDragAction>();
 
     static ItemInfo DragOver(ItemOnDragAction drag, params string[] messages)
     {
@@ -62,16 +55,26 @@ public class J13_InventoryTests
     {
         Setup(false);
         var key = Settings.Items[0];
+        var ic = World.Resolve<InventoryController>();
+        var cup = Asset<ItemInfo>("杯子", i => i.ItemSprite = Sprite.Create());
+        var rope = Asset<ItemInfo>("绳子", i => i.ItemSprite = Sprite.Create());
         True(Grid(0).gameObject.activeSelf);
         Same(key.ItemSprite, Grid(0).GetComponent<Image>().sprite);
         True(ui.Find("GetItemPanel").gameObject.activeSelf);
         Equal("钥匙", ui.Find("GetItemPanel/View/txtItem").GetComponent<Text>().text);
         False(ui.Find("Game/Control").gameObject.activeSelf);
+        ic.GetItem(cup);
 
         Same(key, DragOver(Drag(0), "OnTriggerEnter2D"));
         Equal(1, used);
-        False(Grid(0).gameObject.activeSelf);
-        Empty(World.Resolve<InventoryController>().TempItems);
+        Equal(new[] { cup }, ic.TempItems);
+        // The bag stays packed: each slot shows and announces its item.
+        ic.GetItem(rope);
+        Same(cup.ItemSprite, Grid(0).GetComponent<Image>().sprite);
+        Same(rope.ItemSprite, Grid(1).GetComponent<Image>().sprite);
+        False(Grid(2).gameObject.activeSelf);
+        Same(cup, DragOver(Drag(0)));
+        Same(rope, DragOver(Drag(1)));
     }
 
     [Fact]
@@ -90,10 +93,6 @@ public class J13_InventoryTests
         DragOver(drag, "OnTriggerEnter2D");
         Equal(1, used);
         True(Grid(0).gameObject.activeSelf);
-        // With slot 0 emptied, slot 1 holds item 0, and deleting item 0 empties slot 1.
-        ic.DeleteItem(key);
-        Same(cup, DragOver(Grid(1).GetComponent<ItemOnDragAction>()));
-        ic.DeleteItem(cup);
-        False(Grid(0).gameObject.activeSelf || Grid(1).gameObject.activeSelf);
+        Equal(new[] { key, cup }, ic.TempItems);
     }
 }

@@ -5,7 +5,7 @@ using Xunit;
 
 public class J14_ItemGalleryTests
 {
-    static Transform Grid => World.Find<ItemCollections>().transform.Find("道具Root/道具图Mask/Root/Grid0");
+    static Transform Grid => World.Find<ItemCollections>().transform.Find("道具Root/道具图Mask/Root/Page1/Grid0");
     static string Txt(Transform p, string path) => p.Find(path).GetComponent<Text>().text;
 
     [Fact]
@@ -52,18 +52,15 @@ public class J14_ItemGalleryTests
         Assert.Same(lamp.ItemSprite, panel.Find("View/imgItem").GetComponent<Image>().sprite);
     }
 
-    internal static (SelectItemRootManager, Transform, Transform) Pages(string name, string dots)
+    /// <summary>
+    /// The game scene's gallery opened: its swipe manager, its pages' root and its white dot.
+    /// </summary>
+    internal static (SelectItemRootManager, Transform, Transform) Pages(Component gallery, string name)
     {
-        var page = new GameObject("Gallery");
-        var m = GameHost.Child(page, name, typeof(SelectItemRootManager)).GetComponent<SelectItemRootManager>();
-        m.UICamera = GameHost.Child(page, "UICamera", typeof(Camera)).GetComponent<Camera>();
-        var root = GameHost.Child(m.gameObject, "Mask/Root/Page1").transform.parent;
-        GameHost.Child(root.gameObject, "Page2");
-        GameHost.Child(page, dots + "/1");
-        GameHost.Child(page, dots + "/2").transform.localPosition = new Vector3(30, 0, 0);
-        var white = GameHost.Child(page, dots + "/白点").transform;
+        gallery.gameObject.SetActive(true);
         World.Frames(1);
-        return (m, root, white);
+        var m = gallery.transform.Find(name + "Root").GetComponent<SelectItemRootManager>();
+        return (m, m.transform.GetChild(0).GetChild(0), gallery.transform.Find(name + "页小点/白点"));
     }
 
     internal static void Drag(SelectItemRootManager m, float dx, int frames)
@@ -78,19 +75,12 @@ public class J14_ItemGalleryTests
     }
 
     [Fact]
-    public void Pages_TurnOnQuickDrag_ClampAndSnapBack()
+    public void SinglePage_QuickDragStaysOnIt()
     {
         World.Start();
-        var (m, root, white) = Pages("道具Root", "道具页小点");
+        World.GameScene();
+        var (m, root, white) = Pages(World.Find<ItemCollections>(), "道具");
         Drag(m, -100, 10);
-        Assert.Equal(-700f, root.localPosition.x, 3);
-        Assert.Equal(30f, white.position.x, 3);
-        Drag(m, -100, 10);
-        Drag(m, 100, 70);
-        Drag(m, 0.5f, 10);
-        Assert.Equal(-700f, root.localPosition.x, 3);
-        Drag(m, 100, 10);
-        Drag(m, 100, 10);
         Assert.Equal(0f, root.localPosition.x, 3);
         Assert.Equal(0f, white.position.x, 3);
     }

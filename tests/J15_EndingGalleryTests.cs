@@ -6,7 +6,7 @@ using Xunit;
 
 public class J15_EndingGalleryTests
 {
-    static Transform Grid(int i) => EndingCollections.Instance.transform.Find("结局Root/结局图Mask/Root/Grid" + i);
+    static Transform Grid(int i) => EndingCollections.Instance.transform.Find($"结局Root/结局图Mask/Root/Page{i + 1}/Grid{i}");
     static string Txt(string path) => EndingCollections.Instance.transform.Find("EndingInfoPanel/View/" + path).GetComponent<Text>().text;
 
     [Fact]
@@ -54,11 +54,24 @@ public class J15_EndingGalleryTests
     }
 
     [Fact]
-    public void EndingPages_UseTheirOwnDots()
+    public void Pages_TurnOnQuickDrag_ClampAndSnapBack()
     {
         World.Start();
-        var (m, root, white) = J14_ItemGalleryTests.Pages("结局Root", "结局页小点");
+        World.GameScene();
+        var (m, root, white) = J14_ItemGalleryTests.Pages(EndingCollections.Instance, "结局");
         J14_ItemGalleryTests.Drag(m, -100, 10);
+        Assert.Equal(-700f, root.localPosition.x, 3);
         Assert.Equal(30f, white.position.x, 3);
+        J14_ItemGalleryTests.Drag(m, -100, 10);
+        J14_ItemGalleryTests.Drag(m, -100, 10);
+        J14_ItemGalleryTests.Drag(m, 100, 70);
+        J14_ItemGalleryTests.Drag(m, 0.5f, 10);
+        Assert.Equal(-1400f, root.localPosition.x, 3);
+        Assert.Equal(60f, white.position.x, 3);
+        J14_ItemGalleryTests.Drag(m, 100, 10);
+        J14_ItemGalleryTests.Drag(m, 100, 10);
+        J14_ItemGalleryTests.Drag(m, 100, 10);
+        Assert.Equal(0f, root.localPosition.x, 3);
+        Assert.Equal(0f, white.position.x, 3);
     }
 }

@@ -44,7 +44,7 @@ public class J20_AssetBundleTests : IDisposable
         while (http.IsListening)
         {
             var c = await http.GetContextAsync();
-            // Answers only once the game scene's dialogs are up.
+            // Answers only once the start scene's dialogs are up.
             await open.Task.WaitAsync(TimeSpan.FromSeconds(5));
             var path = c.Request.Url.AbsolutePath;
             if (path == "/b") Interlocked.Increment(ref downloads);
@@ -62,7 +62,7 @@ public class J20_AssetBundleTests : IDisposable
     void Boot(string folder = null)
     {
         World.Start(folder, url + "v");
-        SceneManager.LoadScene(2);
+        SceneManager.LoadScene(0);
         World.Frames(1);
         open.TrySetResult();
     }
@@ -97,7 +97,7 @@ public class J20_AssetBundleTests : IDisposable
         versions = List(2, "b");
         Boot();
         Answer("检测到更新，更新包大小1KB。");
-        Wait(() => Numerical() != null);
+        Wait(() => Numerical() != null && GameObject.Find("HomePage"));
         Assert.Equal(2, Recorded()["numerical"]);
         Assert.Equal(1, downloads);
         // The next start finds version 2 recorded and loads the cached download without asking.
