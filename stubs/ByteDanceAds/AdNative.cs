@@ -6,27 +6,20 @@ namespace ByteDance.Union
 {
     public sealed class AdSlot
     {
-        public string CodeId { get; private set; }
-        public bool SupportDeepLink { get; private set; }
-        public int ImageWidth { get; private set; }
-        public int ImageHeight { get; private set; }
         public float ExpressWidth { get; private set; }
         public float ExpressHeight { get; private set; }
-        public int AdCount { get; private set; } = 1;
-        public AdOrientation Orientation { get; private set; }
-        public string UserID { get; private set; }
 
         public sealed class Builder
         {
             private readonly AdSlot slot = new AdSlot();
 
-            public Builder SetCodeId(string id) { slot.CodeId = id; return this; }
-            public Builder SetSupportDeepLink(bool on) { slot.SupportDeepLink = on; return this; }
-            public Builder SetImageAcceptedSize(int w, int h) { slot.ImageWidth = w; slot.ImageHeight = h; return this; }
+            public Builder SetCodeId(string id) => this;
+            public Builder SetSupportDeepLink(bool on) => this;
+            public Builder SetImageAcceptedSize(int w, int h) => this;
             public Builder SetExpressViewAcceptedSize(float w, float h) { slot.ExpressWidth = w; slot.ExpressHeight = h; return this; }
-            public Builder SetAdCount(int n) { slot.AdCount = n; return this; }
-            public Builder SetOrientation(AdOrientation o) { slot.Orientation = o; return this; }
-            public Builder SetUserID(string id) { slot.UserID = id; return this; }
+            public Builder SetAdCount(int n) => this;
+            public Builder SetOrientation(AdOrientation o) => this;
+            public Builder SetUserID(string id) => this;
             public AdSlot Build() => slot;
         }
     }
@@ -34,7 +27,7 @@ namespace ByteDance.Union
     public static class SDK
     {
         // What the ad service has done, for tests and the host.
-        public static int AdsLoaded, RewardVideosShown, FullScreenVideosShown, InteractionAdsShown;
+        public static int AdsLoaded, RewardVideosShown, FullScreenVideosShown;
 
         public static AdNative CreateAdNative() => new AdNative();
     }
@@ -44,14 +37,14 @@ namespace ByteDance.Union
         public void LoadRewardVideoAd(AdSlot slot, IRewardVideoAdListener listener)
         {
             SDK.AdsLoaded++;
-            listener.OnRewardVideoAdLoad(new RewardVideoAd(slot));
+            listener.OnRewardVideoAdLoad(new RewardVideoAd());
             listener.OnRewardVideoCached();
         }
 
         public void LoadFullScreenVideoAd(AdSlot slot, IFullScreenVideoAdListener listener)
         {
             SDK.AdsLoaded++;
-            listener.OnFullScreenVideoAdLoad(new FullScreenVideoAd(slot));
+            listener.OnFullScreenVideoAdLoad(new FullScreenVideoAd());
             listener.OnFullScreenVideoCached();
         }
 
@@ -72,10 +65,6 @@ namespace ByteDance.Union
     {
         private IRewardAdInteractionListener listener;
         private bool disposed;
-
-        internal RewardVideoAd(AdSlot slot) { Slot = slot; }
-
-        public AdSlot Slot { get; }
 
         public void SetRewardAdInteractionListener(IRewardAdInteractionListener l) => listener = l;
 
@@ -100,10 +89,6 @@ namespace ByteDance.Union
     {
         private IFullScreenVideoAdInteractionListener listener;
 
-        internal FullScreenVideoAd(AdSlot slot) { Slot = slot; }
-
-        public AdSlot Slot { get; }
-
         public void SetFullScreenVideoAdInteractionListener(IFullScreenVideoAdInteractionListener l) => listener = l;
 
         public void ShowFullScreenVideoAd()
@@ -127,10 +112,9 @@ namespace ByteDance.Union
         }
 
         public AdSlot Slot { get; }
-        public int SlideIntervalTime { get; private set; }
         public bool Destroyed { get; private set; }
 
-        public void SetSlideIntervalTime(int ms) => SlideIntervalTime = ms;
+        public void SetSlideIntervalTime(int ms) { }
 
         public void SetExpressInteractionListener(IExpressInteractionListener l) => listener = l;
 
@@ -150,7 +134,6 @@ namespace ByteDance.Union
             {
                 return;
             }
-            SDK.InteractionAdsShown++;
             listener?.OnAdShow(1);
             (listener as IAdInteractionListener)?.OnAdDismiss();
         }

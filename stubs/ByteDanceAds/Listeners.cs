@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace ByteDance.Union
 {
-    public enum AdOrientation { Vertical, Horizontal }
+    public enum AdOrientation { Vertical }
 
     public interface INativeExpressAdListener
     {

@@ -8,10 +8,8 @@ namespace DG.Tweening
     {
         public float delay;
         public float duration = 1f;
-        public Ease easeType = Ease.OutQuad;
         public Vector3 endValueV3;
         public bool autoPlay = true;
-        public bool autoKill = true;
 
         private Tweener tween;
 
@@ -30,8 +28,6 @@ namespace DG.Tweening
                 Vector3 end = endValueV3;
                 tween = new Tweener(this, duration, null, t => tr.localPosition = Tweener.Lerp(from, end, t));
                 tween.delay = tween.delayLeft = delay;
-                tween.ease = easeType;
-                tween.autoKill = autoKill;
                 tween.playing = autoPlay;
             }
             return tween;

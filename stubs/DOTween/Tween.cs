@@ -8,8 +8,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    // Eases other than Linear, the Quad, Cubic and Sine ones run linearly.
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
+    public enum Ease { Linear, InQuad, OutQuad }
 
     public class Tween
     {
@@ -17,7 +16,7 @@ namespace DG.Tweening
         internal float duration, delay, delayLeft, position;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete, onKill;
-        internal bool playing = true, backwards, started, active = true, autoKill = true;
+        internal bool playing = true, backwards, started, active = true;
         private readonly Action begin;
         private readonly Action<float> apply;
 
@@ -29,11 +28,6 @@ namespace DG.Tweening
             this.apply = apply;
             TweenRunner.Add(this);
         }
-
-        /// <summary>False once the tween has been killed (by Kill, by completing, or by its target's destruction).</summary>
-        public bool IsActive() => active;
-
-        public bool IsPlaying() => active && playing;
 
         internal bool IsComplete => started && !backwards && position >= duration;
 
@@ -79,10 +73,7 @@ namespace DG.Tweening
         internal void Complete()
         {
             onComplete?.Invoke();
-            if (autoKill)
-            {
-                Kill();
-            }
+            Kill();
         }
 
         internal void Kill()
@@ -101,15 +92,7 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.InQuad: return t * t;
-                case Ease.Unset:
                 case Ease.OutQuad: return t * (2f - t);
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - 4f * (1f - t) * (1f - t) * (1f - t);
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return (1f - (float)Math.Cos(t * Math.PI)) / 2f;
                 default: return t;
             }
         }
@@ -204,7 +187,7 @@ namespace DG.Tweening
         }
 
         /// <summary>With complete, the tween first jumps to its end and calls OnComplete.</summary>
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t, bool complete)
         {
             if (t == null || !t.active)
             {

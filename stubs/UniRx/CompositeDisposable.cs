@@ -1,17 +1,12 @@
 // Stand-in for UniRx (CompositeDisposable), written for this build.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UniRx
 {
-    public class CompositeDisposable : ICollection<IDisposable>, IDisposable
+    public class CompositeDisposable
     {
         private readonly List<IDisposable> _items = new List<IDisposable>();
-        private bool _disposed;
-
-        public int Count => _items.Count;
-        public bool IsReadOnly => false;
 
         public void Add(IDisposable item)
         {
@@ -19,23 +14,7 @@ namespace UniRx
             {
                 return;
             }
-            if (_disposed)
-            {
-                item.Dispose();
-                return;
-            }
             _items.Add(item);
-        }
-
-        /// <summary>Removes the item and disposes it.</summary>
-        public bool Remove(IDisposable item)
-        {
-            if (!_items.Remove(item))
-            {
-                return false;
-            }
-            item.Dispose();
-            return true;
         }
 
         /// <summary>Disposes every item; the collection stays usable.</summary>
@@ -48,16 +27,5 @@ namespace UniRx
                 d.Dispose();
             }
         }
-
-        public void Dispose()
-        {
-            _disposed = true;
-            Clear();
-        }
-
-        public bool Contains(IDisposable item) => _items.Contains(item);
-        public void CopyTo(IDisposable[] array, int arrayIndex) => _items.CopyTo(array, arrayIndex);
-        public IEnumerator<IDisposable> GetEnumerator() => _items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UniRx (MessageBroker, IMessageBroker), written for this build.
+// Stand-in for UniRx (MessageBroker), written for this build.
 // A message reaches the subscribers of exactly the static type it was published as.
 using System;
 using System.Collections.Generic;
@@ -7,20 +7,14 @@ using System.Reactive.Subjects;
 
 namespace UniRx
 {
-    public interface IMessageBroker
+    public class MessageBroker
     {
-        void Publish<T>(T message);
-        IObservable<T> Receive<T>();
-    }
-
-    public class MessageBroker : IMessageBroker
-    {
-        public static readonly IMessageBroker Default = new MessageBroker();
+        public static readonly MessageBroker Default = new MessageBroker();
 
         private readonly Dictionary<Type, object> _subjects = new Dictionary<Type, object>();
 
         // A reset engine starts with no subscribers.
-        static MessageBroker() => UnityEngine.EngineLoop.Resetting += () => ((MessageBroker)Default)._subjects.Clear();
+        static MessageBroker() => UnityEngine.EngineLoop.Resetting += () => Default._subjects.Clear();
 
         public void Publish<T>(T message)
         {

@@ -266,7 +266,7 @@ namespace UniRx
 
         // AddTo
 
-        public static T AddTo<T>(this T disposable, ICollection<IDisposable> container) where T : IDisposable
+        public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
         {
             container.Add(disposable);
             return disposable;

@@ -13,10 +13,6 @@ namespace UniRx
         private readonly Subject<T> _changed = new Subject<T>();
         private T _value;
 
-        public ReactiveProperty()
-        {
-        }
-
         public ReactiveProperty(T initialValue)
         {
             _value = initialValue;
@@ -45,10 +41,6 @@ namespace UniRx
 
     public class BoolReactiveProperty : ReactiveProperty<bool>
     {
-        public BoolReactiveProperty()
-        {
-        }
-
         public BoolReactiveProperty(bool initialValue) : base(initialValue)
         {
         }
@@ -66,14 +58,13 @@ namespace UniRx
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            _add.OnNext(new CollectionAddEvent<T>(index, item));
+            _add.OnNext(new CollectionAddEvent<T>());
         }
 
         protected override void RemoveItem(int index)
         {
-            var item = this[index];
             base.RemoveItem(index);
-            _remove.OnNext(new CollectionRemoveEvent<T>(index, item));
+            _remove.OnNext(new CollectionRemoveEvent<T>());
         }
     }
 }

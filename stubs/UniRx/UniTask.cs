@@ -3,7 +3,6 @@
 // which on the loop thread is EngineLoop's.
 using System;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UniRx.Async
@@ -18,11 +17,8 @@ namespace UniRx.Async
             _task = task;
         }
 
-        public static UniTask CompletedTask => new UniTask(Task.CompletedTask);
-
         public Task AsTask() => _task ?? Task.CompletedTask;
         public TaskAwaiter GetAwaiter() => AsTask().GetAwaiter();
-        public static implicit operator UniTask(Task task) => new UniTask(task);
     }
 
     /// <summary>Lets `async UniTask` methods be written; hands on to AsyncTaskMethodBuilder.</summary>
@@ -55,28 +51,21 @@ namespace UniRx.Async
 
         public Task<T> AsTask() => _task ?? Task.FromResult(default(T));
         public TaskAwaiter<T> GetAwaiter() => AsTask().GetAwaiter();
-        public static implicit operator UniTask(UniTask<T> task) => new UniTask(task.AsTask());
-        public static implicit operator UniTask<T>(Task<T> task) => new UniTask<T>(task);
     }
 
-    public static class UniTaskObservableExtensions
+    public static class ObservableAwaitExtensions
     {
-        /// <summary>The last value when the source completes (or the first, if asked); fails when
-        /// the source fails or completes empty.</summary>
-        public static UniTask<T> ToUniTask<T>(this IObservable<T> source, bool useFirstValue = false, CancellationToken cancellationToken = default)
+        /// <summary>The last value when the source completes; fails when the source fails or
+        /// completes empty.</summary>
+        public static UniTask<T> ToUniTask<T>(this IObservable<T> source)
         {
             var done = new TaskCompletionSource<T>();
             var hasValue = false;
             var last = default(T);
-            IDisposable sub = null;
-            sub = ObservableExtensions.Subscribe(source, x =>
+            ObservableExtensions.Subscribe(source, x =>
             {
                 hasValue = true;
                 last = x;
-                if (useFirstValue && done.TrySetResult(x))
-                {
-                    sub?.Dispose();
-                }
             }, e => done.TrySetException(e), () =>
             {
                 if (hasValue)
@@ -88,18 +77,6 @@ namespace UniRx.Async
                     done.TrySetException(new InvalidOperationException("The sequence completed without a value."));
                 }
             });
-            if (useFirstValue && done.Task.IsCompleted)
-            {
-                sub.Dispose();
-            }
-            if (cancellationToken.CanBeCanceled)
-            {
-                cancellationToken.Register(() =>
-                {
-                    sub.Dispose();
-                    done.TrySetCanceled(cancellationToken);
-                });
-            }
             return new UniTask<T>(done.Task);
         }
     }

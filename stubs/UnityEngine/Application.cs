@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public enum SystemLanguage { Chinese, English, Japanese, ChineseSimplified, ChineseTraditional, Unknown }
 
@@ -15,13 +15,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(LogType.Log, message, "");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message, Trace());
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, message, Trace());
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         /// <summary>condition = "Type: message", stackTrace = the exception's, type Exception.</summary>
         public static void LogException(Exception exception) =>
@@ -100,56 +95,18 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class SpaceAttribute : Attribute
     {
-    }
-
-    public abstract class PropertyAttribute : Attribute
-    {
+        public SpaceAttribute(float height)
+        {
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class SpaceAttribute : PropertyAttribute
+    public sealed class HeaderAttribute : Attribute
     {
-        public SpaceAttribute(float height = 8f) => this.height = height;
-        public readonly float height;
-    }
-
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class HeaderAttribute : PropertyAttribute
-    {
-        public HeaderAttribute(string header) => this.header = header;
-        public readonly string header;
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : PropertyAttribute
-    {
-        public TooltipAttribute(string tooltip) => this.tooltip = tooltip;
-        public readonly string tooltip;
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public RangeAttribute(float min, float max)
-        {
-            this.min = min;
-            this.max = max;
-        }
-
-        public readonly float min, max;
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : PropertyAttribute
-    {
-        public TextAreaAttribute()
-        {
-        }
-
-        public TextAreaAttribute(int minLines, int maxLines)
+        public HeaderAttribute(string header)
         {
         }
     }
@@ -159,19 +116,10 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class DisallowMultipleComponent : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public RequireComponent(Type requiredComponent, Type requiredComponent2 = null)
-        {
-        }
     }
 }

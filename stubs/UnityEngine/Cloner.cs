@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly ConcurrentDictionary<Type, FieldInfo[]> fieldCache = new ConcurrentDictionary<Type, FieldInfo[]>();
         static readonly object Skip = new object();
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays = false)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (!original)
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -38,11 +38,8 @@ namespace UnityEngine
             root.objName = src.objName + "(Clone)";
             if (parent is object)
             {
-                var world = root.transform.position;
                 root.transform.parentT = parent;
                 parent.children.Add(root.transform);
-                if (worldStays)
-                    root.transform.position = world;
             }
             if (root.activeInHierarchy)
                 Lifecycle.Activate(root);
@@ -54,7 +51,6 @@ namespace UnityEngine
             var g = new GameObject(src.objName, src.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             g.activeSelfField = src.activeSelfField;
             g.tag = src.tag;
-            g.layer = src.layer;
             map[src] = g;
             map[src.transform] = g.transform;
             foreach (var c in src.comps)

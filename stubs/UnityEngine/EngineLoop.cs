@@ -176,15 +176,11 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         static float scale = 1f;
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
         public static float timeScale
         {
             get => scale;
@@ -193,8 +189,6 @@ namespace UnityEngine
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
-            unscaledTime += dt;
             deltaTime = dt * scale;
             time += deltaTime;
             frameCount++;
@@ -202,7 +196,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+            deltaTime = time = 0f;
             frameCount = 0;
             scale = 1f;
         }
@@ -241,7 +235,7 @@ namespace UnityEngine
             }
         }
 
-        // Runs until the next yield; a nested IEnumerator (CustomYieldInstruction too) runs inside.
+        // Runs until the next yield; a nested IEnumerator runs inside.
         internal void Advance()
         {
             frame = Time.frameCount;
@@ -288,54 +282,16 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => !predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        Action<AsyncOperation> done;
-
         public float progress { get; internal set; }
         public bool isDone { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-
-        /// <summary>Raised on completion; a handler added after completion runs at once.</summary>
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                    value(this);
-                else
-                    done += value;
-            }
-            remove => done -= value;
-        }
 
         internal void Complete()
         {
             progress = 1f;
             isDone = true;
-            var d = done;
-            done = null;
-            if (d != null)
-                foreach (Action<AsyncOperation> h in d.GetInvocationList())
-                    EngineLoop.Safe(() => h(this));
         }
     }
 }

@@ -37,13 +37,10 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => activeSelfField && (transform.parentT is null
             ? sceneHandle != SceneManager.AssetHandle : transform.parentT.go.activeInHierarchy);
         public Scene scene => SceneManager.ForHandle(transform.root.go.sceneHandle);
-
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -141,7 +138,6 @@ namespace UnityEngine
             set => go.tag = value;
         }
 
-        public bool CompareTag(string t) => tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -188,8 +184,6 @@ namespace UnityEngine
             return EngineLoop.Start(routine, this);
         }
 
-        public void StopCoroutine(Coroutine routine) => routine?.Finish();
-        public void StopAllCoroutines() => EngineLoop.StopAll(this);
         public static void print(object message) => Debug.Log(message);
     }
 

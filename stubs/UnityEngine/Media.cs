@@ -100,7 +100,6 @@ namespace UnityEngine
         }
 
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
 
         void OnEnable()
         {
@@ -174,8 +173,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         [SerializeField] AnimationClip m_Clip;
-        [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
-        [SerializeField] List<string> m_Names = new List<string>();
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
         public bool playAutomatically = true;
@@ -188,21 +185,13 @@ namespace UnityEngine
 
         public bool isPlaying => states.Values.Any(s => s.enabled);
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            m_Clips.Add(clip);
-            m_Names.Add(newName);
-            states.Remove(newName);
-        }
-
         public AnimationState this[string name]
         {
             get
             {
                 if (states.TryGetValue(name, out var s))
                     return s;
-                int i = m_Names.LastIndexOf(name);
-                var c = i >= 0 ? m_Clips[i] : m_Clip && m_Clip.name == name ? m_Clip : null;
+                var c = m_Clip && m_Clip.name == name ? m_Clip : null;
                 return c ? states[name] = new AnimationState(name, c) : null;
             }
         }
@@ -266,7 +255,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class Renderer : Behaviour
@@ -298,9 +286,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        /// <summary>The first active enabled camera tagged MainCamera.</summary>
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
     }
 }

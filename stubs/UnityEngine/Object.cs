@@ -46,13 +46,8 @@ namespace UnityEngine
 
         /// <summary>Destroys at the end of the frame (after delay seconds of scaled time).</summary>
         public static void Destroy(Object obj, float t = 0f) => EngineLoop.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null);
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
         [SerializeField] Vector3 m_LocalPosition;
-        [SerializeField] Vector3 m_LocalScale = Vector3.one;
 
         internal Transform()
         {
@@ -21,12 +20,6 @@ namespace UnityEngine
         {
             get => m_LocalPosition;
             set => m_LocalPosition = value;
-        }
-
-        public Vector3 localScale
-        {
-            get => m_LocalScale;
-            set => m_LocalScale = value;
         }
 
         public Vector3 position
@@ -86,16 +79,6 @@ namespace UnityEngine
             .Where(g => g.transform.parentT is null && g.sceneHandle == go.sceneHandle).Select(g => g.transform).ToList();
 
         public int GetSiblingIndex() => Siblings.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentT is null)
-                return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Mathf.Clamp(index, 0, parentT.children.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 

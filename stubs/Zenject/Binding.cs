@@ -1,7 +1,6 @@
-// Stand-in for Zenject's fluent binding syntax (Bind<T>().To/From.../AsSingle/WithArguments/NonLazy), written for this build.
+// Stand-in for Zenject's fluent binding syntax (Bind<T>().From.../AsSingle/WithArguments/NonLazy), written for this build.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Zenject
 {
@@ -9,8 +8,7 @@ namespace Zenject
     {
         internal readonly List<Type> Contracts = new List<Type>();
         internal Type Concrete;
-        internal object Instance;
-        internal bool HasInstance, InstanceInjected, FromHierarchy, Single, NonLazy;
+        internal bool FromHierarchy, Single, NonLazy;
         internal readonly List<KeyValuePair<Type, object>> Args = new List<KeyValuePair<Type, object>>();
     }
 
@@ -22,25 +20,6 @@ namespace Zenject
         internal BindingBuilder(Binding binding)
         {
             Binding = binding;
-        }
-
-        public BindingBuilder To<TImpl>()
-        {
-            Type impl = typeof(TImpl);
-            Type bad = Binding.Contracts.FirstOrDefault(c => !c.IsAssignableFrom(impl));
-            if (bad != null)
-            {
-                throw new ZenjectException($"'{impl}' cannot be bound to '{bad}'");
-            }
-            Binding.Concrete = impl;
-            return this;
-        }
-
-        public BindingBuilder FromInstance(object instance)
-        {
-            Binding.Instance = instance;
-            Binding.HasInstance = true;
-            return this;
         }
 
         /// <summary>Finds the component (or interface) under the scene roots, inactive ones included.</summary>
@@ -56,12 +35,6 @@ namespace Zenject
             return this;
         }
 
-        public BindingBuilder AsTransient()
-        {
-            Binding.Single = false;
-            return this;
-        }
-
         public BindingBuilder WithArguments<T1>(T1 a)
         {
             return Arg(typeof(T1), a);
@@ -70,16 +43,6 @@ namespace Zenject
         public BindingBuilder WithArguments<T1, T2>(T1 a, T2 b)
         {
             return Arg(typeof(T1), a).Arg(typeof(T2), b);
-        }
-
-        /// <summary>Constructor arguments, each used for the first unfilled parameter its type fits.</summary>
-        public BindingBuilder WithArguments(params object[] args)
-        {
-            foreach (object a in args)
-            {
-                Arg(a?.GetType() ?? typeof(object), a);
-            }
-            return this;
         }
 
         public BindingBuilder NonLazy()

@@ -50,7 +50,6 @@ namespace Zenject
             {
                 switch (installer)
                 {
-                    case InstallerBase i: i.Container = container; break;
                     case ScriptableObjectInstaller i: i.Container = container; break;
                     case MonoInstaller i: i.Container = container; break;
                 }

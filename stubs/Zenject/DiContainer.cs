@@ -34,11 +34,6 @@ namespace Zenject
             return Add(typeof(T), typeof(T));
         }
 
-        public BindingBuilder BindInterfacesTo<T>()
-        {
-            return Add(typeof(T), typeof(T).GetInterfaces());
-        }
-
         public BindingBuilder BindInterfacesAndSelfTo<T>()
         {
             return Add(typeof(T), new[] { typeof(T) }.Concat(typeof(T).GetInterfaces()).ToArray());
@@ -66,16 +61,6 @@ namespace Zenject
             throw new ZenjectException($"Unable to resolve '{type}': no binding");
         }
 
-        public T TryResolve<T>() where T : class
-        {
-            return (T)TryResolve(typeof(T));
-        }
-
-        public object TryResolve(Type type)
-        {
-            return TryGet(type, out object value) ? value : null;
-        }
-
         private bool TryGet(Type type, out object value)
         {
             value = null;
@@ -98,15 +83,6 @@ namespace Zenject
 
         private object Produce(Binding b)
         {
-            if (b.HasInstance)
-            {
-                if (!b.InstanceInjected && b.Instance != null)
-                {
-                    b.InstanceInjected = true;
-                    Inject(b.Instance);
-                }
-                return b.Instance;
-            }
             if (b.Single && _singles.TryGetValue(b.Concrete, out object single))
             {
                 return single;
@@ -146,21 +122,6 @@ namespace Zenject
                 }
             }
             throw new ZenjectException($"Unable to resolve '{type}': no such component in the scene hierarchy");
-        }
-
-        /// <summary>Creates and injects a plain object; the constructor with most parameters is used.</summary>
-        public T Instantiate<T>(IEnumerable<object> extraArgs = null)
-        {
-            return (T)Instantiate(typeof(T), extraArgs);
-        }
-
-        public object Instantiate(Type type, IEnumerable<object> extraArgs = null)
-        {
-            var args = (extraArgs ?? Enumerable.Empty<object>())
-                .Select(a => new KeyValuePair<Type, object>(a?.GetType() ?? typeof(object), a)).ToList();
-            object made = Construct(type, args);
-            Inject(made);
-            return made;
         }
 
         private object Construct(Type type, List<KeyValuePair<Type, object>> args)

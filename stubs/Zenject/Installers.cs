@@ -1,22 +1,12 @@
-// Stand-in for Zenject's installers (IInstaller, InstallerBase, ScriptableObjectInstaller<T>, MonoInstaller), written for this build.
+// Stand-in for Zenject's installers (IInstaller, ScriptableObjectInstaller<T>, MonoInstaller), written for this build.
 using UnityEngine;
 
 namespace Zenject
 {
-    /// <summary>What a context runs: any of the three installer kinds below.</summary>
+    /// <summary>What a context runs: either of the two installer kinds below.</summary>
     public interface IInstaller
     {
-        DiContainer Container { get; }
-
         void InstallBindings();
-    }
-
-    /// <summary>A plain-object installer.</summary>
-    public abstract class InstallerBase : IInstaller
-    {
-        public DiContainer Container { get; internal set; }
-
-        public abstract void InstallBindings();
     }
 
     /// <summary>An asset installer; the host creates it with ScriptableObject.CreateInstance.</summary>

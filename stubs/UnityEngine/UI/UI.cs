@@ -15,13 +15,11 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Selectable : MonoBehaviour
@@ -64,32 +62,12 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int>
-        {
-        }
-
         [SerializeField] int m_Value;
-        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public DropdownEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
-
-        /// <summary>Setting a different value raises onValueChanged.</summary>
         public int value
         {
             get => m_Value;
-            set
-            {
-                if (m_Value == value)
-                    return;
-                m_Value = value;
-                m_OnValueChanged.Invoke(value);
-            }
+            set => m_Value = value;
         }
-
     }
 }
