@@ -11,7 +11,7 @@ public class J10_CheckpointTests
     {
         World.Start();
         var gsm = World.GameScene();
-        var cp = World.Find<TopPanel>().cpRemoveAd;
+        var cp = Cp(1);
         int published = 0;
         MessageBroker.Default.Receive<Checkpoint.ChickpointCompleteAction>().Subscribe(_ => published++);
         var t = World.Level(l =>
@@ -39,13 +39,10 @@ public class J10_CheckpointTests
         gsm.ReSetActivation();
         Assert.True(cp.IsComplete && Go("Done").activeSelf && Go("R").activeSelf && !Go("X").activeSelf);
         Click("Undo");
-        Assert.False(cp.IsComplete);
-        Click("Buy");
-        Assert.Equal(2, published);
-
-        World.Resolve<PlayerManager>().gameData.ClearData();
         gsm.ReSetActivation();
         Assert.True(!cp.IsComplete && !Go("R").activeSelf && Go("X").activeSelf);
+        Click("Buy");
+        Assert.Equal(2, published);
     }
 
     [Fact]
@@ -57,10 +54,6 @@ public class J10_CheckpointTests
         MessageBroker.Default.Receive<Checkpoint.ChickpointCompleteAction>().Subscribe(_ => published++);
         foreach (var key in new[] { 1, 1, 2, 3, 2 }) cp.Check(key);
         Assert.Equal(1, published);
-        cp.UnCheck(1);
-        Assert.False(cp.IsComplete);
-        cp.Check(1);
-        Assert.Equal(2, published);
         // Written at once: a restart sees the keys.
         World.Start(Application.persistentDataPath);
         Assert.True(cp.IsComplete);

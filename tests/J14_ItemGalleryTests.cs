@@ -52,18 +52,7 @@ public class J14_ItemGalleryTests
         Assert.Same(lamp.ItemSprite, panel.Find("View/imgItem").GetComponent<Image>().sprite);
     }
 
-    /// <summary>
-    /// The game scene's gallery opened: its swipe manager, its pages' root and its white dot.
-    /// </summary>
-    internal static (SelectItemRootManager, Transform, Transform) Pages(Component gallery, string name)
-    {
-        gallery.gameObject.SetActive(true);
-        World.Frames(1);
-        var m = gallery.transform.Find(name + "Root").GetComponent<SelectItemRootManager>();
-        return (m, m.transform.GetChild(0).GetChild(0), gallery.transform.Find(name + "页小点/白点"));
-    }
-
-    internal static void Drag(SelectItemRootManager m, float dx, int frames)
+    static void Drag(SelectItemRootManager m, float dx, int frames)
     {
         Input.mousePosition = new Vector3(500, 0, 0);
         m.OnDrag(null);
@@ -74,13 +63,29 @@ public class J14_ItemGalleryTests
         World.Frames(30);
     }
 
+    // The swipe manager on the ending gallery's three pages (the item gallery has one).
     [Fact]
-    public void SinglePage_QuickDragStaysOnIt()
+    public void Pages_TurnOnQuickDrag_ClampAndSnapBack()
     {
         World.Start();
         World.GameScene();
-        var (m, root, white) = Pages(World.Find<ItemCollections>(), "道具");
+        var gallery = EndingCollections.Instance.transform;
+        gallery.gameObject.SetActive(true);
+        World.Frames(1);
+        var m = gallery.Find("结局Root").GetComponent<SelectItemRootManager>();
+        Transform root = m.transform.GetChild(0).GetChild(0), white = gallery.Find("结局页小点/白点");
         Drag(m, -100, 10);
+        Assert.Equal(-700f, root.localPosition.x, 3);
+        Assert.Equal(30f, white.position.x, 3);
+        Drag(m, -100, 10);
+        Drag(m, -100, 10);
+        Drag(m, 100, 70);
+        Drag(m, 0.5f, 10);
+        Assert.Equal(-1400f, root.localPosition.x, 3);
+        Assert.Equal(60f, white.position.x, 3);
+        Drag(m, 100, 10);
+        Drag(m, 100, 10);
+        Drag(m, 100, 10);
         Assert.Equal(0f, root.localPosition.x, 3);
         Assert.Equal(0f, white.position.x, 3);
     }

@@ -52,26 +52,4 @@ public class J15_EndingGalleryTests
         Assert.Equal("30-1", Txt("txtItem"));
         Assert.Equal("", Txt("Des/txtDes"));
     }
-
-    [Fact]
-    public void Pages_TurnOnQuickDrag_ClampAndSnapBack()
-    {
-        World.Start();
-        World.GameScene();
-        var (m, root, white) = J14_ItemGalleryTests.Pages(EndingCollections.Instance, "结局");
-        J14_ItemGalleryTests.Drag(m, -100, 10);
-        Assert.Equal(-700f, root.localPosition.x, 3);
-        Assert.Equal(30f, white.position.x, 3);
-        J14_ItemGalleryTests.Drag(m, -100, 10);
-        J14_ItemGalleryTests.Drag(m, -100, 10);
-        J14_ItemGalleryTests.Drag(m, 100, 70);
-        J14_ItemGalleryTests.Drag(m, 0.5f, 10);
-        Assert.Equal(-1400f, root.localPosition.x, 3);
-        Assert.Equal(60f, white.position.x, 3);
-        J14_ItemGalleryTests.Drag(m, 100, 10);
-        J14_ItemGalleryTests.Drag(m, 100, 10);
-        J14_ItemGalleryTests.Drag(m, 100, 10);
-        Assert.Equal(0f, root.localPosition.x, 3);
-        Assert.Equal(0f, white.position.x, 3);
-    }
 }

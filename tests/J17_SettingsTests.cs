@@ -1,3 +1,4 @@
+using Store;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -50,7 +51,9 @@ public class J17_SettingsTests
         Assert.Null(level3.material);
         data.passMaxLevelIndex = 2;
         data.listEndingString.Add("1-1");
-        GameHost.RemoveAd.Check(1);
+        StoreService.MarkPaid(InAppPurchseController.RemoveAdsProductId);
+        World.Find<TopPanel>().RemoveAd();
+        Assert.True(GameHost.RemoveAd.IsComplete);
         panel.ClearData();
         Assert.Equal((0, -1, 0), (data.unlockMaxLevelIndex, data.passMaxLevelIndex, data.listEndingString.Count));
         Assert.NotNull(level3.material);

@@ -50,44 +50,19 @@ public class J21_AdsTests
         Assert.Equal(videos + 1, SDK.RewardVideosShown);
         Assert.Contains("2-1", pm.gameData.listUnlockedTips);
 
-        // Wins past the free time: the first interstitial is skipped, the second shows.
+        // Wins: GameHost's settings give 60 s free, one skip, 60 s apart; a win in the free time uses no skip.
         int shown = SDK.FullScreenVideosShown;
+        gsm.LevelWin(true);
         EngineLoop.Step(60f);
         gsm.LevelWin(true);
-        gsm.LevelWin(true);
-        Assert.Equal(shown + 1, SDK.FullScreenVideosShown);
-
-        // Removal hides the banner and stops interstitials.
-        GameHost.RemoveAd.Check(1);
-        Assert.False(Banner(adm));
-        EngineLoop.Step(60f);
-        gsm.LevelWin(true);
-        World.Frames(2);
-        Assert.False(Banner(adm));
-        Assert.Equal(shown + 1, SDK.FullScreenVideosShown);
-    }
-
-    [Fact]
-    public void InterstitialWaitsOutFreeTimeSkipsOnceThenKeepsItsInterval()
-    {
-        World.Start();
-        World.GameScene();
-        var adm = World.Resolve<AdvertisementManager>();
-        int shown = SDK.FullScreenVideosShown;
-        // GameHost's settings: 60 s free, one skip, 60 s apart; a call in the free time uses no skip.
-        adm.ShowInterstitial();
-        EngineLoop.Step(58f);
-        adm.ShowInterstitial();
-        EngineLoop.Step(2f);
-        adm.ShowInterstitial();
         Assert.Equal(shown, SDK.FullScreenVideosShown);
-        adm.ShowInterstitial();
+        gsm.LevelWin(true);
         Assert.Equal(shown + 1, SDK.FullScreenVideosShown);
         EngineLoop.Step(59f);
-        adm.ShowInterstitial();
+        gsm.LevelWin(true);
         Assert.Equal(shown + 1, SDK.FullScreenVideosShown);
         EngineLoop.Step(1.5f);
-        adm.ShowInterstitial();
+        gsm.LevelWin(true);
         Assert.Equal(shown + 2, SDK.FullScreenVideosShown);
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) => Result<T>(args);
         public void CallStatic(string methodName, params object[] args) => Run(args);
         public T CallStatic<T>(string methodName, params object[] args) => Result<T>(args);
-        public T Get<T>(string fieldName) => Result<T>(null);
         public void Set<T>(string fieldName, T val)
         {
         }

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static void Register(string path, Object asset) => assets[path] = asset;
 
         public static T Load<T>(string path) where T : Object => assets.TryGetValue(path, out var a) ? a as T : null;
-        public static Object Load(string path) => Load<Object>(path);
         internal static void Clear() => assets.Clear();
     }
 
@@ -66,15 +65,6 @@ namespace UnityEngine
             JsonConvert.PopulateObject(fields.ToString(), o, settings);
             o.name = name;
             return loaded[name] = o;
-        }
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            entries = null;
-            if (unloadAllLoadedObjects)
-                foreach (var o in loaded.Values)
-                    o.destroyed = true;
-            loaded.Clear();
         }
 
         // By full name, else by short name, in the loaded assemblies.

@@ -36,7 +36,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public Vector2 position { get; set; }
     }
 
     public interface IEventSystemHandler

@@ -18,10 +18,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name) : this(name, Type.EmptyTypes)
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             objName = name;
@@ -35,12 +31,10 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => activeSelfField && (transform.parentT is null
             ? sceneHandle != SceneManager.AssetHandle : transform.parentT.go.activeInHierarchy);
-        public Scene scene => SceneManager.ForHandle(transform.root.go.sceneHandle);
 
         public void SetActive(bool value)
         {
@@ -139,9 +133,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public Component[] GetComponents(Type type) => go.GetComponents(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);

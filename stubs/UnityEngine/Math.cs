@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
@@ -92,7 +91,6 @@ namespace UnityEngine
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
-        public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static float Abs(float f) => Math.Abs(f);
     }
 
@@ -105,7 +103,5 @@ namespace UnityEngine
         /// <summary>An int in [min, max), or min when max &lt;= min.</summary>
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 
-        /// <summary>A float in [min, max].</summary>
-        public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
     }
 }

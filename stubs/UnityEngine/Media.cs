@@ -42,7 +42,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
 
         /// <summary>A blank placeholder sprite.</summary>
         public static Sprite Create() => new Sprite { name = "Blank" };
@@ -219,16 +218,6 @@ namespace UnityEngine
             }
         }
 
-        public void Stop(string name)
-        {
-            var s = this[name];
-            if (s != null)
-            {
-                s.enabled = false;
-                s.time = 0;
-            }
-        }
-
         internal void Advance(float dt)
         {
             foreach (var s in states.Values.Where(s => s.enabled).ToList())
@@ -259,7 +248,6 @@ namespace UnityEngine
 
     public class Renderer : Behaviour
     {
-        public Material material;
     }
 
     public class SpriteRenderer : Renderer

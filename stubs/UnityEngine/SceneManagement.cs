@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
         internal int handle;
 
         public int buildIndex { get; internal set; }
-        public string name => handle == SceneManager.DontDestroyHandle ? "DontDestroyOnLoad" : $"Scene{buildIndex}";
 
         /// <summary>The live root GameObjects of this scene.</summary>
         public GameObject[] GetRootGameObjects()

@@ -12,10 +12,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         [SerializeField] Vector3 m_LocalPosition;
 
-        internal Transform()
-        {
-        }
-
         public Vector3 localPosition
         {
             get => m_LocalPosition;
@@ -86,13 +82,7 @@ namespace UnityEngine
     {
         [SerializeField] Vector2 m_SizeDelta = new Vector2(100, 100);
 
-        public Vector2 sizeDelta
-        {
-            get => m_SizeDelta;
-            set => m_SizeDelta = value;
-        }
-
-        /// <summary>Corners of a rect of sizeDelta centred on position: bottom-left, top-left, top-right, bottom-right.</summary>
+        /// <summary>Corners of a rect of m_SizeDelta centred on position: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetWorldCorners(Vector3[] corners)
         {
             var p = position;
