@@ -88,15 +88,15 @@ public partial class AssetBundleDownloadHandler : Zenject.IInitializable
         Debug.Log("load " + info.AssetBundleName);
 
         // Only remote entries with the same name and a strictly higher version than the installed
-        // one count. Equal or lower versions fall through to the streaming assets copy.
+        // one count, newest first. Equal or lower versions fall through to the streaming assets copy.
         var templist = VersionInfo.VersionList.Where(n => n.AssetBundleName == info.AssetBundleName
                                                           && n.AssetBundleVersion > info.AssetBundleLocalVersion)
-            .ToList();
+            .OrderByDescending(n => n.AssetBundleVersion).ToList();
         if (templist.Count > 0)
         {
-            // The cache is trusted only when the recorded version equals the first newer entry.
-            // With remote versions 3 and 4 listed, a record of 3 loads silently, while a record of
-            // 4 still prompts.
+            // The cache is trusted only when the recorded version equals the newest entry. With
+            // remote versions 3 and 4 listed, a record of 4 loads silently, while a record of 3
+            // still prompts.
             if (LocalAbVersionoDic.ContainsKey(info.AssetBundleName)
                 && LocalAbVersionoDic[info.AssetBundleName] == (templist.First().AssetBundleVersion))
             {
@@ -203,9 +203,10 @@ public partial class AssetBundleDownloadHandler : Zenject.IInitializable
         {
             Debug.Log("load from local file");
             // No newer remote version, so the bundle is read from the install folder using its
-            // local version as the cache key.
+            // local version as the cache key. A plain file path gets the file scheme the loader needs.
+            var localPath = System.IO.Path.Combine(Application.streamingAssetsPath, info.AssetBundleName);
             _ch.ExecuteCommand(ObservableWWW
-                    .LoadFromCacheOrDownload(System.IO.Path.Combine(Application.streamingAssetsPath, info.AssetBundleName),
+                    .LoadFromCacheOrDownload(localPath.Contains("://") ? localPath : new Uri(localPath).AbsoluteUri,
                         info.AssetBundleLocalVersion)
                     .Do(n =>
                     {

@@ -41,8 +41,8 @@ public class CommandHandler
 
     /// <summary>
     /// Each queue runs only its head item. It starts on the first add, after each removal while
-    /// items remain, and on resume. Subscriptions go into cd so a cancel can dispose the running
-    /// head.
+    /// items remain, and on resume unless the head is still running. Subscriptions go into cd so a
+    /// cancel can dispose the running head.
     /// </summary>
     private void CreateQueue(int i)
     {
@@ -51,14 +51,15 @@ public class CommandHandler
             var ActionQueue = new ReactiveCollection<IObservable<Unit>>();
             var Suspend = new BoolReactiveProperty(false);
             var cd = new CompositeDisposable();
+            IObservable<Unit> head = null;
             ActionQueue.ObserveAdd().Where(_ => Suspend.Value == false && ActionQueue.Count == 1)
-                .Subscribe(_ => { ActionQueue[0].Subscribe().AddTo(cd); });
+                .Subscribe(_ => { (head = ActionQueue[0]).Subscribe().AddTo(cd); });
 
             ActionQueue.ObserveRemove().Where(_ => Suspend.Value == false && ActionQueue.Count > 0)
-                .Subscribe(_ => { ActionQueue[0].Subscribe().AddTo(cd); });
+                .Subscribe(_ => { (head = ActionQueue[0]).Subscribe().AddTo(cd); });
 
-            Suspend.Where(a => a == false && ActionQueue.Count > 0)
-                .Subscribe(_ => { ActionQueue[0].Subscribe().AddTo(cd); });
+            Suspend.Where(a => a == false && ActionQueue.Count > 0 && ActionQueue[0] != head)
+                .Subscribe(_ => { (head = ActionQueue[0]).Subscribe().AddTo(cd); });
             ActionQueueDic.Add(i, new CommandQueueProperty()
             {
                 ActionQueue = ActionQueue,
@@ -156,19 +157,19 @@ public class CommandHandler
         //若为阻塞式指令，则等待所有队列清空后才执行后续队列。
         if (executeType == ExecuteType.WaitForAllActionDone)
         {
-            // Polls every frame until all queues are empty, then publishes completion before
-            // subscribing. Listeners are told it is done before it has actually run.
+            // Polls every frame until all queues are empty, then subscribes; completion is published
+            // when the command itself completes.
             Observable.EveryUpdate()
                 .Where(_ =>
                     ActionQueueDic.Values.All(n =>
                         n.ActionQueue.Count == 0))
-                .Take(1).DoOnCompleted(() =>
+                .Take(1).Subscribe(_ => { observable.DoOnCompleted(() =>
                 {
                     MessageBroker.Default.Publish(new CommandCompleteMessage()
                     {
                         CommandTitle = CommandTitle
                     });
-                }).Subscribe(_ => { observable.Subscribe(); });
+                }).Subscribe(); });
         }
         else
         {

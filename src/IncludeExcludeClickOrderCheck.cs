@@ -19,10 +19,10 @@ public class IncludeExcludeClickOrderCheck : MonoBehaviour, INodeCompletionCheck
     {
         var includes = IncludeGos.Select(n => n.name);
         var excludes = ExcludeGos.Select(n => n.name);
-        // && binds tighter than ||, so this is (not NeedIncludeAll and all clicks allowed) or (no
-        // excludes clicked and all includes clicked).
+        // && binds tighter than ||, so this is (not NeedIncludeAll and all clicks allowed) or
+        // (NeedIncludeAll, no excludes clicked and all includes clicked).
         return !NeedIncludeAll && clickOrderCheck.CurrentOrder.All(n => includes.Contains(n) && !excludes.Contains(n))
-            || excludes.All(n => !clickOrderCheck.CurrentOrder.Contains(n))
+            || NeedIncludeAll && excludes.All(n => !clickOrderCheck.CurrentOrder.Contains(n))
             && includes.All(n => clickOrderCheck.CurrentOrder.Contains(n));
     }
 }

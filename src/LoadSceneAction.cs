@@ -11,7 +11,7 @@ public class LoadSceneAction : NodeCompleteAction
     {
         // Scene loading starts only after InitLevel emits; this node finishes at once without
         // waiting for the load.
-        _pm.InitLevel().SelectMany(SceneManager.LoadSceneAsync(nSceneIndex).AsAsyncOperationObservable().AsUnitObservable()).Subscribe();
+        _pm.InitLevel().SelectMany(_ => SceneManager.LoadSceneAsync(nSceneIndex).AsAsyncOperationObservable().AsUnitObservable()).Subscribe();
         FinishActing = true;
     }
 }

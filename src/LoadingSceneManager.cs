@@ -27,6 +27,6 @@ public class LoadingSceneManager : MonoBehaviour
     void LoadGameScene()
     {
         // The scene at build index 2 starts loading only after InitLevel emits.
-        _pm.InitLevel().SelectMany(SceneManager.LoadSceneAsync(2).AsAsyncOperationObservable().AsUnitObservable()).Subscribe();
+        _pm.InitLevel().SelectMany(_ => SceneManager.LoadSceneAsync(2).AsAsyncOperationObservable().AsUnitObservable()).Subscribe();
     }
 }

@@ -69,8 +69,8 @@ public partial class MessageManager : IInitializable
 
     public void DropHandler<T>(T handler) where T : IMessageHandler
     {
-        // Removes whatever is stored under T, even if it is not this instance.
-        if (HandlerDic.ContainsKey(typeof(T)))
+        // Removes the handler stored under T only when it is this instance.
+        if (HandlerDic.ContainsKey(typeof(T)) && ReferenceEquals(HandlerDic[typeof(T)], handler))
         {
             HandlerDic.Remove(typeof(T));
         }

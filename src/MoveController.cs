@@ -95,7 +95,7 @@ public class MoveController : MonoBehaviour
         // Ignores clicks while a tween is running, so moves never overlap.
         if (onMove) return;
 
-        // Index stays within 0 to 2, although this overload only handles 0 and 1.
+        // Index stays within 0 to 2; screen 2 is reached after a jump to screen 1 leaves right shown.
         if (nowMoveIndex + i >= 0 && nowMoveIndex + i <= 2)
         {
             nowMoveIndex += i;
@@ -151,6 +151,16 @@ public class MoveController : MonoBehaviour
 
                 
 
+                leftBtn.SetActive(true);
+                rightBtn.SetActive(false);
+                break;
+            case 2:
+                // As the jump to screen 2, in the unshifted layout.
+                onMove = true;
+                gameRoot.DOLocalMoveX(-bjz, speed).OnComplete(delegate ()
+                {
+                    onMove = false;
+                });
                 leftBtn.SetActive(true);
                 rightBtn.SetActive(false);
                 break;

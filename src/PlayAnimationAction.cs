@@ -24,6 +24,8 @@ public class PlayAnimationAction : NodeCompleteAction
 
         if (!PlayReward)
         {
+            // Reverse playback leaves the state's speed at -1, so forward play sets it back to 1.
+            comp[comp.clip.name].speed = 1;
             comp.Play();
         }
         else

@@ -44,9 +44,9 @@ public class PlayDoTweenAnimationAction : NodeCompleteAction
                     break;
                 case Type.Reset:
                     anim.DORewind();
-                    // Reset and Kill return after the first animation, finishing at once.
+                    // Reset and Kill act on every animation, then finish at once.
                     FinishActing = true;
-                    return;
+                    break;
                 case Type.Restart:
                     anim.DORestart();
                     break;
@@ -56,8 +56,12 @@ public class PlayDoTweenAnimationAction : NodeCompleteAction
                 case Type.Kill:
                     anim.DOKill();
                     FinishActing = true;
-                    return;
+                    break;
             }
+        }
+        if (FinishActing)
+        {
+            return;
         }
         // Wait length is the latest end over all animations, e.g. delays 0.5 and 0 with durations
         // 1 and 2 give 2 s. Max throws when Go has none.

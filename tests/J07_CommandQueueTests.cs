@@ -45,6 +45,11 @@ public class J07_CommandQueueTests
         Assert.Equal("A B", Log);
         ch.Resume(1);
         Assert.Equal("A B C", Log);
+        // A head still running when its queue resumes is not started again.
+        Run("D", AddToQueue, 1);
+        ch.Suspend(1);
+        ch.Resume(1);
+        Assert.Equal("A B C D", Log);
     }
 
     [Fact]
@@ -74,13 +79,16 @@ public class J07_CommandQueueTests
         var q = new Subject<Unit>();
         ch.ExecuteCommandInFreeQueue(Cmd("Q", q), AddToQueue, "Q");
         Run("F", FreeAction, 9).OnCompleted();
-        Run("W", WaitForAllActionDone);
+        var w = Run("W", WaitForAllActionDone);
         World.Frames(3);
         Assert.Equal("A Q F", Log);
         a.OnCompleted();
         q.OnCompleted();
         World.Frames(2);
         Assert.Equal("A Q F W", Log);
+        // W's completion is published when W completes, not when it starts.
+        Assert.Equal("A Q", string.Join(" ", done));
+        w.OnCompleted();
         Assert.Equal("A Q W", string.Join(" ", done));
     }
 

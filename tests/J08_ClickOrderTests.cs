@@ -63,11 +63,13 @@ public class J08_ClickOrderTests
         order.Clear();
         Click(0, 1);
         Assert.Equal("False True True", State());
+        // C is in neither list: only NeedIncludeAll lets a click outside the includes pass.
         Click(2);
-        Assert.Equal("True True True", State());
+        Assert.Equal("True True False", State());
         Click(0);
-        Assert.Equal("False False True", State());
+        Assert.Equal("False False False", State());
         inc.NeedIncludeAll = true;
+        Assert.True(inc.Check());
         Click(3);
         Assert.False(inc.Check());
         order.Clear();

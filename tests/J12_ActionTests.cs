@@ -59,7 +59,8 @@ public class J12_ActionTests
             var feature = EngineLoop.MakePrefab(new GameObject("Feature"));
             Act<CloseFeatureAction>(feature, "Close");
             Act<ShowFeatureAction>(l, "Show").feature = feature;
-            Tw(l, Tt.Reset);
+            var reset = Tw(l, Tt.Reset);
+            reset.endValueV3 = reset.gameObject.AddComponent<DOTweenAnimation>().endValueV3 = Vector3.one;
             Ev(l, "Next", 0).ExecuteType = CommandHandler.ExecuteType.AddToQueue;
             var fx = Ev(l, "Fx", 1).gameObject;
             fx.AddComponent<Animation>().clip = new AnimationClip { name = "A", length = 1f };
@@ -67,6 +68,7 @@ public class J12_ActionTests
             var play = fx.AddComponent<PlayAnimationAction>();
             play.PlayReward = true;
             play.goAnim = fx.AddComponent<PauseDotweenAnimationAction>().Go = fx;
+            Act<PlayAnimationAction>(l, "Forward").goAnim = fx;
             fx.AddComponent<StopAnimationAction>().anim = fx.AddComponent<Animator>();
             fx.AddComponent<PlaySoundAction>().audioClip = AudioClip.Create("Bell", 44100, 1, 44100, false);
             var clear = fx.AddComponent<ClearTextAction>();
@@ -84,10 +86,12 @@ public class J12_ActionTests
         Equal(1, root.childCount);
         Play("Close", root.GetChild(0));
         Equal(0, root.childCount);
-        // A Reset tween node finishes, so the node queued behind it runs.
+        // A Reset tween node rewinds every tween on its object and finishes, so the node queued
+        // behind it runs.
         World.Click(lv.Find("Reset").gameObject);
         Play("Next");
         Equal(1, hits[0]);
+        Equal(0f, lv.Find("Reset").localPosition.x);
 
         var fx = lv.Find("Fx");
         False(Acting(Play("Black")));
@@ -101,6 +105,10 @@ public class J12_ActionTests
         var x = fx.localPosition.x;
         World.Frames(5);
         Equal(x, fx.localPosition.x);
+        // Once the reverse play ends, a forward play of the same clip runs forwards.
+        World.Frames(60);
+        Play("Forward");
+        True(state.enabled && state.time > 0);
 
         // The talk's callback node runs after its last line, then the talk node finishes.
         var talk = Play("Talk");
@@ -125,8 +133,14 @@ public class J12_ActionTests
                 d.autoPlay = false;
                 d.endValueV3 = Vector3.one;
             }
+            l.transform.Find("Kill").gameObject.AddComponent<DOTweenAnimation>().endValueV3 = Vector3.one;
         });
-        False(Acting(Play("Kill")));
+        // Kill stops every tween on its object and finishes.
+        var kill = Play("Kill");
+        False(Acting(kill));
+        var x = kill.localPosition.x;
+        World.Frames(5);
+        Equal(x, kill.localPosition.x);
         // Forward hides MoveCon while it waits (real time) for delay + duration.
         var fwd = Play("Forward");
         False(fwd.Find("Con").gameObject.activeSelf);

@@ -45,6 +45,17 @@ public class J19_DialogTests
         Assert.Equal(new[] { "A", "B" }, Log);
         Assert.False(one.gameObject.activeSelf);
 
+        // A second dialog of the same kind, once gone, leaves the first one handling.
+        var copy = GameHost.SceneContainer.InstantiatePrefab(one.gameObject, one.transform.parent);
+        copy.SetActive(true);
+        World.Frames(1);
+        Object.Destroy(copy);
+        World.Frames(1);
+        Send(One("C"));
+        World.Frames(1);
+        Assert.Equal(("C", true), (one.MessageText.text, one.gameObject.activeSelf));
+        Click(one.Button);
+
         var errors = new List<string>();
         Application.logMessageReceived += (c, s, t) => errors.Add(c);
         Send(new ImageMessage { ExecuteType = AddToQueue });

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -55,9 +56,9 @@ public class J20_AssetBundleTests : IDisposable
         }
     }
 
-    string List(int version, string file) =>
-        "{\"name\":\"v\",\"VersionList\":[{\"AssetBundleName\":\"numerical\",\"AssetBundleVersion\":" + version +
-        ",\"DownloadUrl\":\"" + url + file + "\",\"FileSize\":\"1KB\"}]}";
+    string List(string file, params int[] listed) =>
+        "{\"name\":\"v\",\"VersionList\":[" + string.Join(",", listed.Select(version => "{\"AssetBundleName\":\"numerical\",\"AssetBundleVersion\":" + version +
+        ",\"DownloadUrl\":\"" + url + file + "\",\"FileSize\":\"1KB\"}")) + "]}";
 
     void Boot(string folder = null)
     {
@@ -94,13 +95,14 @@ public class J20_AssetBundleTests : IDisposable
     [Fact]
     public void J20_AssetBundles()
     {
-        versions = List(2, "b");
+        // The newest listed version is the one downloaded and recorded.
+        versions = List("b", 2, 3);
         Boot();
         Answer("检测到更新，更新包大小1KB。");
         Wait(() => Numerical() != null && GameObject.Find("HomePage"));
-        Assert.Equal(2, Recorded()["numerical"]);
+        Assert.Equal(3, Recorded()["numerical"]);
         Assert.Equal(1, downloads);
-        // The next start finds version 2 recorded and loads the cached download without asking.
+        // The next start finds version 3 recorded and loads the cached download without asking.
         World.Resolve<SaveHandler>().ApplyChangesToDatabase();
         Boot(Application.persistentDataPath);
         Wait(() => Numerical() != null);
@@ -111,7 +113,7 @@ public class J20_AssetBundleTests : IDisposable
     [Fact]
     public void NoNewerVersionLoadsTheLocalBundleAndAMissingOneOffersOnlyQuit()
     {
-        versions = List(1, "b");
+        versions = List("b", 1);
         Boot();
         Wait(() => Numerical() != null);
         Assert.Equal(0, downloads);
@@ -129,7 +131,7 @@ public class J20_AssetBundleTests : IDisposable
     {
         Boot();
         Wait(() => TwoShown);
-        versions = List(2, "missing");
+        versions = List("missing", 2);
         Answer("连接服务器失败,是否重试?");
         Answer("检测到更新，更新包大小1KB。");
         Answer("更新时出错。");

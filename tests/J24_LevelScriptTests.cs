@@ -87,6 +87,12 @@ public class J24_LevelScriptTests
         World.Frames(30);
         mc.MoveBtn(-1);
         Assert.Equal((0, (600f, false, true, "s0")), (mc.nowMoveIndex, S()));
+        // A jump to screen 1 leaves right shown; pressing it goes on to screen 2.
+        mc.MoveGame(1, 0.1f);
+        World.Frames(30);
+        mc.MoveBtn(1);
+        World.Frames(30);
+        Assert.Equal((2, (-600f, true, false, "s2")), (mc.nowMoveIndex, S()));
         mc = Move("30", 1080, 1920);
         Assert.Equal((600f, 0f), (mc.bjz, mc.gameRoot.localPosition.x));
     }

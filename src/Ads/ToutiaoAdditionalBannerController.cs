@@ -155,7 +155,7 @@ namespace Ads
                                  }
                              }
                          }
-                     });
+                     }).AddTo(this);
                 }
             }
         }
@@ -196,7 +196,7 @@ namespace Ads
                 iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.RequestBanner();
-                });
+                }).AddTo(_adm);
             }
 
             void INativeExpressAdListener.OnNativeAdLoad(NativeExpressAd ad)

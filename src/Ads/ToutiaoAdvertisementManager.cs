@@ -301,8 +301,9 @@ namespace Ads
             void IRewardAdInteractionListener.OnAdClose()
             {
                 AdvertisementManager.ShowLog("ToutiaoOnRewardVideoClose");
-                // A rewarded ad is single-use: after closing it is dropped and the next one is
+                // A rewarded ad is single-use: after closing it is released and the next one is
                 // loaded at once, with no delay.
+                _adm._rvAd?.Dispose();
                 _adm._rvAd = null;
                 _adm._rvReady = false;
                 _adm.LoadRewardAd();
@@ -328,7 +329,10 @@ namespace Ads
                 AdvertisementManager.ShowLog("ToutiaoOnRewardVideoReward");
                 // The reward is granted when the SDK verifies it, not when the video completes;
                 // receivers listen for GetRewardMessage.
-                MessageBroker.Default.Publish(new GetRewardMessage());
+                if (rewardVerify)
+                {
+                    MessageBroker.Default.Publish(new GetRewardMessage());
+                }
             }
         }
 
@@ -489,6 +493,7 @@ namespace Ads
             {
                 AdvertisementManager.ShowLog("ToutiaoOnInterstitialRenderFail:" + msg);
                 _adm._interReady = false;
+                _adm._interAd?.Destroy();
                 _adm._interAd = null;
 
                 IDisposable iD = null;

@@ -19,6 +19,7 @@ namespace UniRx
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.Where(source, predicate);
         public static IObservable<R> Select<T, R>(this IObservable<T> source, Func<T, R> selector) => Rx.Select(source, selector);
         public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, IObservable<R> other) => Rx.SelectMany(source, other);
+        public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, Func<T, IObservable<R>> selector) => Rx.SelectMany(source, selector);
         public static IObservable<T> Take<T>(this IObservable<T> source, int count) => Rx.Take(source, count);
         public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => Rx.Skip(source, count);
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) => Rx.Do(source, onNext);
