@@ -156,13 +156,7 @@ public class MoveController : MonoBehaviour
                 break;
             case 2:
                 // As the jump to screen 2, in the unshifted layout.
-                onMove = true;
-                gameRoot.DOLocalMoveX(-bjz, speed).OnComplete(delegate ()
-                {
-                    onMove = false;
-                });
-                leftBtn.SetActive(true);
-                rightBtn.SetActive(false);
+                MoveGame(2, speed);
                 break;
         }
 
