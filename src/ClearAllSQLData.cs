@@ -9,13 +9,13 @@ using Zenject;
 [Node(NodeAttribute.NodeType.Action, "05-数据相关/清除所有数据")]
 public class ClearAllSQLData : NodeCompleteAction
 {
-    [Inject] SaveHandler _ch;
+    [Inject] SaveHandler _sh;
     [Inject] GameSceneManager _gsm;
     [Inject] InventoryController _im;
  
     public override void OnComplete()
     {
-        _ch.DeleteAllDataTable();
+        _sh.DeleteAllDataTable();
 
         _gsm.ReSetActivation();
         FinishActing = true;
