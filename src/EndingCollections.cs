@@ -74,7 +74,6 @@ public class EndingCollections : BaseCollections {
 	{
 		dictEndingDes = new Dictionary<string, Dictionary<string, string>>();
 		string strEndingDes = txtEndingDes.text;
-		List<Dictionary<string, string>> listDesDicTmp = new List<Dictionary<string, string>>();
 		List<Dictionary<string, string>> listDesDicResult = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(strEndingDes);
 		var rootChildren = root.GetComponentsInChildren<Transform>();
 		// Json entries without "结局ID" are skipped; a repeated id throws in Add.

@@ -131,7 +131,6 @@ public class ItemCollections : BaseCollections {
     {
 	    dictItemDes = new Dictionary<string, Dictionary<string, string>>();
 	    string strItemDes = txtItemDes.text;
-	    List<Dictionary<string, string>> listDesDicTmp = new List<Dictionary<string, string>>();
 	    List<Dictionary<string, string>> listDesDicResult = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(strItemDes);
 	    var rootChildren = root.GetComponentsInChildren<Transform>();
 	    foreach (var item in listDesDicResult)

@@ -190,10 +190,9 @@ namespace Ads
             {
                 AdvertisementManager.ShowLog("ToutiaoOnAdditionalBannerError: " + message);
                 _adm._bannerReady = false;
-                IDisposable iD = null;
                 // A failed load is retried after 55 seconds; the timer fires once, so each failure
                 // schedules exactly one retry.
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.RequestBanner();
                 }).AddTo(_adm);
@@ -235,8 +234,7 @@ namespace Ads
                 {
                     AdvertisementManager.ShowLog("ToutiaoOnAdditionalBannerRenderFail:" + msg);
                     _adm._bannerReady = false;
-                    IDisposable iD = null;
-                    iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                    Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                     {
                         _adm.RequestBanner();
                     });

@@ -207,7 +207,7 @@ namespace Ads
                     AndroidJavaClass at = new AndroidJavaClass("com.bytedance.sdk.openadsdk.TTAdSdk");
                     // The SDK must be initialized with this config before CreateAdNative and any
                     // load call.
-                    AndroidJavaObject TTAdNative = at.CallStatic<AndroidJavaObject>("init", activity, config);
+                    at.CallStatic<AndroidJavaObject>("init", activity, config);
 
                     _adNative = SDK.CreateAdNative();
                     RequestPromission();
@@ -257,8 +257,7 @@ namespace Ads
                 _adm._rvAd = null;
                 _adm._rvReady = false;
 
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadRewardAd();
                 });
@@ -317,8 +316,7 @@ namespace Ads
             {
                 _adm._rvAd = null;
                 _adm._rvReady = false;
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadRewardAd();
                 });
@@ -350,8 +348,7 @@ namespace Ads
                 AdvertisementManager.ShowLog("ToutiaoOnFullScreenError: " + message);
                 _adm._interReady = false;
 
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadFullScreenVideoAd();
                 });
@@ -411,8 +408,7 @@ namespace Ads
                 AdvertisementManager.ShowLog("toutiao fullScreenVideoAd OnVideoError");
                 _adm._interReady = false;
                 _adm._fsvAd = null;
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadFullScreenVideoAd();
                 });
@@ -438,8 +434,7 @@ namespace Ads
                 _adm._interReady = false;
                 _adm._interAd = null;
 
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadIntersititialAd();
                 });
@@ -496,8 +491,7 @@ namespace Ads
                 _adm._interAd?.Destroy();
                 _adm._interAd = null;
 
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadIntersititialAd();
                 });
@@ -525,8 +519,7 @@ namespace Ads
                 _adm._bannerReady = false;
                 _adm._bannerAd = null;
 
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadBannerAd();
                 });
@@ -571,8 +564,7 @@ namespace Ads
                 _adm._bannerReady = false;
                 _adm._bannerAd = null;
 
-                IDisposable iD = null;
-                iD = Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
+                Observable.Timer(TimeSpan.FromSeconds(55f)).Subscribe(_ =>
                 {
                     _adm.LoadBannerAd();
                 });
