@@ -19,7 +19,7 @@ public class BookPrefab : MonoBehaviour {
     private void OnEnable()
     {
         // Falls 1500 local units in 7 seconds at constant speed, about 214 units per second.
-        tweener = ShortcutExtensions.DOLocalMoveY(transform, -1500, 7);
+        tweener = transform.DOLocalMoveY(-1500, 7);
         tweener.SetEase(Ease.Linear);
     }
 

@@ -17,7 +17,7 @@ public class HeadPrefab : MonoBehaviour
     private void OnEnable()
     {
         // The same 1500-unit, seven-second linear fall as a book.
-        tweener = ShortcutExtensions.DOLocalMoveY(transform, -1500, 7);
+        tweener = transform.DOLocalMoveY(-1500, 7);
         tweener.SetEase(Ease.Linear);
     }
 

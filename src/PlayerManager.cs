@@ -144,7 +144,7 @@ public class PlayerManager : IInitializable
     public int CurrentLevel
     {
         // Levels are one-based here, default 1, unlike the zero-based indices in GameData.
-        get => _sh.GetValue(_settings.CurrentLevelID, (int)1);
+        get => _sh.GetValue(_settings.CurrentLevelID, 1);
         private set => _sh.SetValue(_settings.CurrentLevelID, value, true);
     }
 

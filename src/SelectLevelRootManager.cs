@@ -53,7 +53,7 @@ public class SelectLevelRootManager : MonoBehaviour, IDragHandler, IEndDragHandl
             {
                 // Only nodes carrying a NodeController are treated as levels, and their names must
                 // parse as one-based numbers.
-                var childRoot = root.gameObject.Descendants().Where(n => n.GetComponent<NodeController>()).Select(n => n);
+                var childRoot = root.gameObject.Descendants().Where(n => n.GetComponent<NodeController>());
                 foreach (var item in childRoot)
                 {
                     var nScene = int.Parse(item.name) - 1;
@@ -109,7 +109,7 @@ public class SelectLevelRootManager : MonoBehaviour, IDragHandler, IEndDragHandl
             {
                 // 11 is the length of "UnlockLevel"; the rest is the node name to un-grey.
                 string strSceneNum = a.Substring(11);
-                var childRoot = root.gameObject.Descendants().Where(n => n.name == strSceneNum).Select(n => n);
+                var childRoot = root.gameObject.Descendants().Where(n => n.name == strSceneNum);
                 foreach (var item in childRoot)
                 {
                     item.GetComponent<Image>().material = null;
