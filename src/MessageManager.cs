@@ -24,11 +24,11 @@ public partial class MessageManager : IInitializable
         // Each published IMessage becomes a coroutine observable handed to the command handler.
         // The message's execute type, title and queue line go with it.
         MessageBroker.Default.Receive<IMessage>()
-            .Subscribe(_ =>
+            .Subscribe(msg =>
             {
-                _ch.ExecuteCommand(Observable.FromCoroutine<IMessage>(n => ShowMessage(n, _))
+                _ch.ExecuteCommand(Observable.FromCoroutine<IMessage>(n => ShowMessage(n, msg))
                                              .AsUnitObservable(),
-                                   _.GetExecuteType(), _.GetExecuteTitle(), _.GetQueueLine());
+                                   msg.GetExecuteType(), msg.GetExecuteTitle(), msg.GetQueueLine());
             });
     }
 

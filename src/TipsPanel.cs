@@ -53,9 +53,9 @@ public class TipsPanel : MonoBehaviour
 
         if (txtTips)
         {
-            List<Dictionary<string, string>> listJasonData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(txtTips.text);
+            List<Dictionary<string, string>> listJsonData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(txtTips.text);
 
-            foreach (var item in listJasonData)
+            foreach (var item in listJsonData)
             {
                 string strKey = "";
                 // A row without "Level" gets a null key and Add throws; duplicate levels also
